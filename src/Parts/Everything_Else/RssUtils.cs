@@ -19,16 +19,17 @@ namespace Calritia.RSS
 			get
 			{
 				// Add the news feed if it doesn't already exist
-				if(Array.IndexOf(RssKey.GetSubKeyNames(),CALRITIA_NEWS)<0)
-					RssKey.CreateSubKey(CALRITIA_NEWS);
+				// (key names are escaped: Mono's registry takes each '/' for a sub-key)
+				if(Array.IndexOf(RssKey.GetSubKeyNames(),Uri.EscapeDataString(CALRITIA_NEWS))<0)
+					RssKey.CreateSubKey(Uri.EscapeDataString(CALRITIA_NEWS));
 
-				return RssKey.GetSubKeyNames();
+				return Array.ConvertAll(RssKey.GetSubKeyNames(),new Converter<string,string>(Uri.UnescapeDataString));
 			}
 		}
 
 		public static void RemoveFeed(string url)
 		{
-			RssKey.DeleteSubKey(url);
+			RssKey.DeleteSubKey(Uri.EscapeDataString(url));
 		}
 		#endregion
 		#region Registry Utils

@@ -927,6 +927,8 @@ namespace FeedWriter {
 					return path;
 				path = tokens[i] + "\\" + path;
 			}
+			if (File.Exists(path))
+				return path;
 			return "";
 		}
 
