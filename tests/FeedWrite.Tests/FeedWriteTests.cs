@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using Calritia.RSS;
@@ -44,6 +45,9 @@ namespace FeedWriter.Tests
 				Get<TextBox>(form, "ChannelCopyright").Text = "(c) Ed";
 				Assert.Equal("http://garden.example/", Channel(form, "link"));
 				Assert.Equal("(c) Ed", Channel(form, "copyright"));
+				Get<TextBox>(form, "ChannelWebmaster").Text = "ed@garden.example";
+				Assert.Equal("ed@garden.example", Channel(form, "webMaster"));
+				Assert.Single(Get<XmlDocument>(form, "_doc").SelectNodes("/rss/channel/*[local-name()='webMaster' or local-name()='webmaster']").Cast<XmlNode>());
 
 				Call(form, "ChannelDate_DoubleClick");
 				DateTime date = DateTime.ParseExact(Channel(form, "pubDate"), "ddd, dd MMM yyyy HH:mm:ss zzzz", CultureInfo.CurrentCulture);
@@ -114,11 +118,15 @@ namespace FeedWriter.Tests
 				Assert.Equal(new[] { "Roses" }, Get<ListBox>(form, "ItemList").Items.Cast<string>());
 
 				Get<TextBox>(form, "ChannelName").Text = "Garden Weekly";
+				Get<TextBox>(form, "ChannelWebmaster").Text = "new@garden.example";
 				Call(form, "FileSave_Click");
-				Assert.Contains("<?xml-stylesheet title=\"XSL_formatting\" type=\"text/xsl\" href=\"rss2.xsl\"?>", File.ReadAllText(feed));
+				string saved = File.ReadAllText(feed);
+				Assert.Contains("<?xml-stylesheet title=\"XSL_formatting\" type=\"text/xsl\" href=\"rss2.xsl\"?>", saved);
+				Assert.Single(Regex.Matches(saved, "<webmaster>", RegexOptions.IgnoreCase));
 
 				Call(form, "OpenFile", feed);
 				Assert.Equal("Garden Weekly", Get<TextBox>(form, "ChannelName").Text);
+				Assert.Equal("new@garden.example", Get<TextBox>(form, "ChannelWebmaster").Text);
 			}
 		}
 

@@ -13,7 +13,7 @@ using Calritia;
 namespace FeedWriter {
 	public sealed class FeedWrite : System.Windows.Forms.Form {
 		private const string DATE_FORMAT = "ddd, dd MMM yyyy HH:mm:ss zzzz";
-		private static string NEW_FEED = @"<?xml version=""1.0"" encoding=""Windows-1252""?><?xml-stylesheet title=""XSL_formatting"" type=""text/xsl"" href=""rss2.xsl""?><rss version=""2.0"">  <channel>    <title>New News Feed</title>    <description/>    <link>http://</link>    <language>en-US</language>    <webmaster/>    <copyright>Copyright (c)2005 XXXXX Ltd</copyright>    <pubDate/>    <image>      <url/>    </image>  </channel></rss>";
+		private static string NEW_FEED = @"<?xml version=""1.0"" encoding=""Windows-1252""?><?xml-stylesheet title=""XSL_formatting"" type=""text/xsl"" href=""rss2.xsl""?><rss version=""2.0"">  <channel>    <title>New News Feed</title>    <description/>    <link>http://</link>    <language>en-US</language>    <webMaster/>    <copyright>Copyright (c)2005 XXXXX Ltd</copyright>    <pubDate/>    <image>      <url/>    </image>  </channel></rss>";
 		private XmlDocument _doc;
 		private string _filename;
 		private RssStatusPanelControl rssControl;
@@ -1078,7 +1078,7 @@ namespace FeedWriter {
 
 		private void ChannelWebmaster_TextChanged(object sender, System.EventArgs e) {
 			if (!_isupdating) {
-				AddTextElement((XmlElement)_doc.SelectSingleNode("/rss/channel"), "webmaster", ChannelWebmaster.Text, false);
+				AddTextElement((XmlElement)_doc.SelectSingleNode("/rss/channel"), "webMaster", ChannelWebmaster.Text, false);
 				if (!Text.EndsWith("*"))
 					Text += "*";
 			}
