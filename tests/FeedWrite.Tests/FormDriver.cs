@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using Calritia.RSS;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -113,6 +114,25 @@ namespace FeedWriter.Tests
 				box.DialogResult = answer;
 			});
 			return seen;
+		}
+
+		/// <SUMMARY>
+		/// Clicks the panel as a user does and hands the menu it shows to the action, then closes the menu
+		/// </SUMMARY>
+		protected static void ClickPanel(FeedWrite form, Action<Menu> chosen)
+		{
+			StatusBar status = Get<StatusBar>(form, "status");
+			RssStatusPanel panel = (RssStatusPanel)status.Panels[1];
+			WhileShown(form, () => Call(form, "status_PanelClick", status, new StatusBarPanelClickEventArgs(panel, MouseButtons.Left, 1, 5, 5)), delegate
+			{
+				try { chosen(panel._menu); }
+				finally { typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel._menu, null); }
+			});
+		}
+
+		protected static string[] Texts(Menu menu)
+		{
+			return menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
 		}
 
 		protected string WriteFeed(string name, string channel)

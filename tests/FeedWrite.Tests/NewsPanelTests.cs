@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Calritia.RSS;
 using Xunit;
@@ -25,25 +24,6 @@ namespace FeedWriter.Tests
 			control.Categorise = categorise;
 			form.Show();
 			return form;
-		}
-
-		/// <SUMMARY>
-		/// Clicks the panel as a user does and hands the menu it shows to the action, then closes the menu
-		/// </SUMMARY>
-		protected static void ClickPanel(FeedWrite form, Action<Menu> chosen)
-		{
-			StatusBar status = Get<StatusBar>(form, "status");
-			RssStatusPanel panel = (RssStatusPanel)status.Panels[1];
-			WhileShown(form, () => Call(form, "status_PanelClick", status, new StatusBarPanelClickEventArgs(panel, MouseButtons.Left, 1, 5, 5)), delegate
-			{
-				try { chosen(panel._menu); }
-				finally { typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel._menu, null); }
-			});
-		}
-
-		static string[] Texts(Menu menu)
-		{
-			return menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
 		}
 
 		[Theory]

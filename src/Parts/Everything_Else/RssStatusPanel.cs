@@ -18,7 +18,7 @@ namespace Calritia.RSS
 		/// <SUMMARY>
 		/// One entry a feed: its channel title, then its headlines (title and link)
 		/// </SUMMARY>
-		readonly ArrayList _feeds = new ArrayList();
+		internal readonly ArrayList _feeds = new ArrayList();
 		bool _hasHeadline = false;
 		internal ContextMenu _menu;
 		#endregion
