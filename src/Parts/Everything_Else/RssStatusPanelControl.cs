@@ -18,11 +18,6 @@ namespace Calritia.RSS
 	internal sealed class RssStatusPanelControl : Component, ISupportInitialize
 	{
 		#region Fields & Inits
-		bool _categorise;
-		Icon _customerIcon;
-		string _companyRegistrationEmail;
-		string _rssFeedUrl;
-		StatusBar _statusBar;
 		RssStatusPanel _panel;
 		#endregion
 
@@ -37,35 +32,11 @@ namespace Calritia.RSS
 		#endregion
 
 		#region Properties
-		public bool Categorise
-		{
-			get { return _categorise; }
-			set { _categorise = value; }
-		}
-
-		public Icon CustomerIcon
-		{
-			get { return _customerIcon; }
-			set { _customerIcon = value; }
-		}
-
-		public string CompanyRegistrationEmail
-		{
-			get { return _companyRegistrationEmail; }
-			set { _companyRegistrationEmail = value; }
-		}
-
-		public string RssFeedUrl
-		{
-			get { return _rssFeedUrl; }
-			set { _rssFeedUrl = value; }
-		}
-
-		public StatusBar StatusBar
-		{
-			get { return _statusBar; }
-			set { _statusBar = value; }
-		}
+		public bool Categorise { get; set; }
+		public Icon CustomerIcon { get; set; }
+		public string CompanyRegistrationEmail { get; set; }
+		public string RssFeedUrl { get; set; }
+		public StatusBar StatusBar { get; set; }
 		#endregion
 
 		#region ISupportInitialize
@@ -75,8 +46,8 @@ namespace Calritia.RSS
 		public void EndInit()
 		{
 			_panel = new RssStatusPanel(this);
-			_panel.Icon = _customerIcon;
-			_statusBar.Panels.Add(_panel);
+			_panel.Icon = CustomerIcon;
+			StatusBar.Panels.Add(_panel);
 		}
 		#endregion
 
@@ -87,7 +58,7 @@ namespace Calritia.RSS
 		public void Fetch()
 		{
 			ArrayList urls = new ArrayList(RssUtils.Feeds);
-			urls.Insert(0,_rssFeedUrl);
+			urls.Insert(0,RssFeedUrl);
 
 			foreach(string url in urls)
 			{
@@ -119,7 +90,7 @@ namespace Calritia.RSS
 				foreach(XmlNode item in doc.SelectNodes("/rss/channel/item"))
 					headlines.Add(new DictionaryEntry(TextOf(item,"title"),TextOf(item,"link")));
 
-				_statusBar.BeginInvoke(new FeedReadHandler(_panel.AddFeed),new object[] {url,TextOf(doc,"/rss/channel/title"),headlines});
+				StatusBar.BeginInvoke(new FeedReadHandler(_panel.AddFeed),new object[] {url,TextOf(doc,"/rss/channel/title"),headlines});
 			}
 			catch(Exception ex)
 			{
