@@ -44,11 +44,6 @@ namespace FeedWriter.Tests
 			return (T)typeof(FeedWrite).GetField(field, PRIVATE).GetValue(form);
 		}
 
-		protected static void Set(FeedWrite form, string field, object value)
-		{
-			typeof(FeedWrite).GetField(field, PRIVATE).SetValue(form, value);
-		}
-
 		/// <SUMMARY>
 		/// Calls a private method; an event handler gets (null, EventArgs.Empty)
 		/// </SUMMARY>
