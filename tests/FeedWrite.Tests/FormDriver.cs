@@ -130,6 +130,18 @@ namespace FeedWriter.Tests
 			return menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
 		}
 
+		/// <SUMMARY>
+		/// Runs the body with the console's output going to the writer it is handed
+		/// </SUMMARY>
+		protected static void WithConsole(Action<StringWriter> body)
+		{
+			StringWriter console = new StringWriter();
+			TextWriter was = Console.Out;
+			Console.SetOut(console);
+			try { body(console); }
+			finally { Console.SetOut(was); }
+		}
+
 		protected string WriteFeed(string name, string channel)
 		{
 			string path = Path.Combine(Folder, name);

@@ -68,10 +68,7 @@ namespace FeedWriter.Tests
 		{
 			string broken = Path.Combine(Folder, "broken.xml");
 			File.WriteAllText(broken, "<rss><channel>");
-			StringWriter console = new StringWriter();
-			TextWriter was = Console.Out;
-			Console.SetOut(console);
-			try
+			WithConsole(delegate(StringWriter console)
 			{
 				using (FeedWrite form = StartWithFeed(broken, true))
 				{
@@ -79,11 +76,7 @@ namespace FeedWriter.Tests
 					Assert.Equal("News", Get<StatusBar>(form, "status").Panels[1].Text);
 					ClickPanel(form, menu => Assert.Equal(new[] { "-", "Register..." }, Texts(menu)));
 				}
-			}
-			finally
-			{
-				Console.SetOut(was);
-			}
+			});
 		}
 	}
 }

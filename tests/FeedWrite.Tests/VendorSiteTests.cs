@@ -70,10 +70,7 @@ namespace FeedWriter.Tests
 		[Fact]
 		public void UnlicensedTheEnclosureStaysOffAndTheUseIsReported()
 		{
-			StringWriter console = new StringWriter();
-			TextWriter was = Console.Out;
-			Console.SetOut(console);
-			try
+			WithConsole(delegate(StringWriter console)
 			{
 				using (FeedWrite form = Start())
 				{
@@ -84,11 +81,7 @@ namespace FeedWriter.Tests
 					Assert.Null(Get<XmlDocument>(form, "_doc").SelectSingleNode("/rss/channel/item/enclosure"));
 					WaitFor(() => _site.Output.Contains("LOG: product=FeedWrite email= user="));
 				}
-			}
-			finally
-			{
-				Console.SetOut(was);
-			}
+			});
 		}
 
 		[Fact]
