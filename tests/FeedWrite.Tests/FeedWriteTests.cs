@@ -102,6 +102,14 @@ namespace FeedWriter.Tests
 				list.SelectedIndex = 0;
 				Call(form, "ItemDelete_Click");
 				Assert.Equal(new[] { "New Item" }, list.Items.Cast<string>());
+
+				// Two items with the same title: the selected one is edited, and losing the selection harms nothing
+				Call(form, "ItemAdd_Click");
+				Get<TextBox>(form, "ItemTitle").Text = "Tulips";
+				Call(form, "GoApplyItem_Click");
+				Assert.Equal(new[] { "New Item", "Tulips" }, list.Items.Cast<string>());
+				list.SelectedIndex = 0;
+				list.SelectedIndex = -1;
 			}
 		}
 
@@ -127,6 +135,15 @@ namespace FeedWriter.Tests
 				Call(form, "OpenFile", feed);
 				Assert.Equal("Garden Weekly", Get<TextBox>(form, "ChannelName").Text);
 				Assert.Equal("new@garden.example", Get<TextBox>(form, "ChannelWebmaster").Text);
+
+				// A file that is no feed is reported, and the open feed stays the one edited and saved
+				string broken = Path.Combine(Folder, "broken.xml");
+				File.WriteAllText(broken, "<rss><channel>");
+				AnswerBox(form, () => Call(form, "OpenFile", broken), DialogResult.OK);
+				Call(form, "ItemAdd_Click");
+				Call(form, "FileSave_Click");
+				Assert.Equal("<rss><channel>", File.ReadAllText(broken));
+				Assert.Contains("<title>New Item</title>", File.ReadAllText(feed));
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace FeedWriter.Tests
 		[InlineData(false)]
 		public void ThePanelShowsTheNewestHeadlineAndOpensTheChosenOne(bool categorise)
 		{
-			string news = WriteFeed("news.xml", "<title>Garden News</title><item><title>Roses bloom</title><link>http://garden.example/roses</link></item><item><title>Tulips</title><link>http://garden.example/tulips</link></item>");
+			string news = WriteFeed("news.xml", "<title>Garden News</title><item><title>Roses bloom</title><link>http://garden.example/roses</link></item><item><title>Tulips</title><link>http://garden.example/tulips</link></item><item><title>Run me</title><link>/bin/true</link></item>");
 			string opened = Path.Combine(Folder, "opened");
 			File.WriteAllText(Path.Combine(Folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
 			Process.Start("chmod", "+x " + Path.Combine(Folder, "xdg-open")).WaitForExit();
@@ -50,6 +50,7 @@ namespace FeedWriter.Tests
 						Assert.Contains("Roses bloom", Texts(headlines));
 						Assert.Contains("Tulips", Texts(headlines));
 						Assert.Equal("Register...", Texts(menu).Last());
+						headlines.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Run me").PerformClick();
 						headlines.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Tulips").PerformClick();
 						menu.MenuItems[menu.MenuItems.Count - 1].PerformClick();
 					});

@@ -68,7 +68,10 @@ namespace Calritia.RSS
 
 		private void Headline_Click(object sender, EventArgs e)
 		{
-			Open((string)((MenuItem)sender).Tag);
+			// The link comes from a remote feed: open web addresses only
+			Uri link;
+			if(Uri.TryCreate((string)((MenuItem)sender).Tag,UriKind.Absolute,out link) && (link.Scheme==Uri.UriSchemeHttp || link.Scheme==Uri.UriSchemeHttps))
+				Open(link.AbsoluteUri);
 		}
 
 		private void Register_Click(object sender, EventArgs e)

@@ -833,8 +833,10 @@ namespace FeedWriter {
 		}
 
 		private void ItemList_SelectedIndexChanged(object sender, System.EventArgs e) {
-			_isupdating=true;
 			XmlElement item = FindItem(ItemList.Text);
+			if (item == null)
+				return;
+			_isupdating=true;
 			ItemTitle.Text = GetTextOfNode(item, "title", "");
 			ItemDesc.Text = GetTextOfNode(item, "description", "");
 			ItemCategory.Text = GetTextOfNode(item, "category", "");
@@ -880,8 +882,13 @@ namespace FeedWriter {
 		}
 
 		private XmlElement FindItem(string title) {
+			// Items may share a title: skip as many as share it above the selected one
+			int skip = 0;
+			for (int i = 0; i < ItemList.SelectedIndex; i++)
+				if (ItemList.Items[i].ToString() == title)
+					skip++;
 			foreach (XmlElement item in _doc.SelectNodes("/rss/channel/item")) {
-				if (GetTextOfNode(item, "title", null) == title)
+				if (GetTextOfNode(item, "title", null) == title && skip-- == 0)
 					return item;
 			}
 			return null;
@@ -1123,10 +1130,11 @@ namespace FeedWriter {
 		}
 
 		private void OpenFile(string path) {
-			_doc = new XmlDocument();
+			XmlDocument doc = new XmlDocument();
 			try {
+				doc.Load(path);
+				_doc = doc;
 				_filename = path;
-				_doc.Load(path);
 				ShowData();
 				Text = "FeedWrite - " + Path.GetFileName(_filename);
 				_mru.Add(path);
