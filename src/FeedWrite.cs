@@ -693,7 +693,7 @@ namespace FeedWriter {
 			// rssControl (control)
 			// 
 			this.rssControl.Categorise = true;
-			this.rssControl.CustomerIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("h0.ico") );
+			this.rssControl.CustomerIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("News.ico") );
 			this.rssControl.CompanyRegistrationEmail = "sales@examplesoftware.example";
 			this.rssControl.RssFeedUrl = "http://www.examplesoftware.example/examplesoftware.xml";
 			this.rssControl.StatusBar = this.status;
@@ -711,7 +711,7 @@ namespace FeedWriter {
 			this.Menu = this.mainMenu1;
 			this.Name = "FeedWrite";
 			this.Text = "FeedWrite";
-			this.Icon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("h4.ico") );
+			this.Icon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FeedWrite.ico") );
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.Form1_Closing);
 			this.Load += new System.EventHandler(this.Form1_Load);
 			((System.ComponentModel.ISupportInitialize)(this.rssControl)).EndInit();			
