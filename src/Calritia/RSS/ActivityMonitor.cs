@@ -34,10 +34,9 @@ namespace Calritia.RSS
 		#region Event
 		private void Request_Updated(IAsyncResult ar)
 		{
-			WebResponse ret = null;
 			try 
 			{
-				ret = request.EndGetResponse(ar);
+				request.EndGetResponse(ar);
 			}
 			catch(Exception)
 			{}
