@@ -14,7 +14,7 @@ using Xunit;
 namespace FeedWriter.Tests
 {
 	/// <SUMMARY>
-	/// One test a job of ../shared/JOBS.md, through the form as a user drives it
+	/// The editor, through the form as a user drives it
 	/// </SUMMARY>
 	public class FeedWriteTests : FormDriver
 	{

@@ -9,7 +9,7 @@ using Xunit;
 namespace FeedWriter.Tests
 {
 	/// <SUMMARY>
-	/// The news panel in the status bar (job 10), fed from RSS files the tests write
+	/// The news panel in the status bar, fed from RSS files the tests write
 	/// </SUMMARY>
 	public class NewsPanelTests : FormDriver
 	{

@@ -56,7 +56,7 @@ namespace FeedWriter.Tests
 	}
 
 	/// <SUMMARY>
-	/// The licence check, the usage report and the news panel against the stand-in site (jobs 9 and 10)
+	/// The licence check, the usage report and the news panel against the stand-in site
 	/// </SUMMARY>
 	public class VendorSiteTests : FormDriver, IClassFixture<VendorSite>
 	{
